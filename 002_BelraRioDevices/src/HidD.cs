@@ -11,5 +11,8 @@ namespace BelraRio.Devices
 
         [DllImport("hid.dll", SetLastError = true)]
         public static extern bool HidD_GetFeature(SafeFileHandle handle, IntPtr lpBuffer, int length);
+
+        [DllImport("hid.dll")]
+        public static extern void HidD_GetHidGuid(out Guid hidGuid);
     }
 }
