@@ -3,7 +3,8 @@
  * the file itself, one 64-byte slot per command ID and first data byte, at
  * (command ID * 256 + first data byte) * 64. Reports are laid out as DataPacket.cs writes down.
  * A set command is kept in its slot and answered with an ACK; a get command is answered from its
- * slot with an ACK, or with a NAK while the slot is empty. A file that cannot be read at an offset
+ * slot with an ACK, or with a NAK while the slot is empty. A slot cut short by the end of the file
+ * reads as if padded with zeros. A file that cannot be read at an offset
  * (a FIFO) fails the call. */
 #include <stdint.h>
 #include <string.h>
@@ -58,7 +59,8 @@ int HidD_SetFeature(intptr_t handle, const unsigned char *report, int length)
         {
             return 0;
         }
-        if (n != REPORT_SIZE || answer[0] != REPORT_ID)
+        memset(answer + n, 0, REPORT_SIZE - n);
+        if (answer[0] != REPORT_ID)
         {
             memset(answer, 0, REPORT_SIZE);
             memcpy(answer, report, 4);

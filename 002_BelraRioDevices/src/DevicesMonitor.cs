@@ -48,6 +48,11 @@ namespace BelraRio.Devices
             {
                 if (disposing)
                 {
+                    // Stop listening first: the notifications may come from another thread.
+                    notifyService.Unregister(DeviceID);
+                    notifyService.Arrival -= Device_Arrival;
+                    notifyService.Removal -= Device_Removal;
+
                     CloseDevices();
 
                     devices = null;
@@ -60,10 +65,6 @@ namespace BelraRio.Devices
 
                     this.DeviceService.DeviceCreated -= DeviceService_DeviceCreated;
                     this.DeviceService = null;
-
-                    notifyService.Unregister(DeviceID);
-                    notifyService.Arrival -= Device_Arrival;
-                    notifyService.Removal -= Device_Removal;
 
                     notifyService = null;
                 }
