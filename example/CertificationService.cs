@@ -64,7 +64,7 @@ namespace BelraRio.Devices.Example
             this.output.WriteLine("{0} {1}: {2} certificate(s)", provider.GetType().Name, state, certificates.Length);
             foreach (var c in certificates)
             {
-                this.output.WriteLine("  {0}, {1}, {2:u} - {3:u}", c.Company, c.SerialNumber, c.Time.From, c.Time.To);
+                this.output.WriteLine("  {0}, {1}, {2:yyyy-MM-dd HH:mm:ss} - {3:yyyy-MM-dd HH:mm:ss}", c.Company, c.SerialNumber, c.Time.From, c.Time.To);
             }
         }
     }
