@@ -22,7 +22,7 @@ namespace BelraRio.Devices
             {
                 DataPacket retData;
                 Thread.Sleep(20);
-                if (HidD.HidD_SetFeature(handle, dp.ToByteArray(), 64) &&
+                if (HidD.HidD_SetFeature(handle, dp.ToByteArray(), DataPacket.Size) &&
                     handle.WaitAck(dp, out retData))
                 {
                     return true;
@@ -46,7 +46,7 @@ namespace BelraRio.Devices
             for (int i = 0; i <= retry; i++)
             {
                 Thread.Sleep(20);
-                if (HidD.HidD_SetFeature(handle, dp.ToByteArray(), 64) &&
+                if (HidD.HidD_SetFeature(handle, dp.ToByteArray(), DataPacket.Size) &&
                     handle.WaitAck(dp, out retData))
                 {
                     return true;
@@ -63,16 +63,16 @@ namespace BelraRio.Devices
                 try
                 {
                     Thread.Sleep(20);
-                    IntPtr ip = Marshal.AllocHGlobal(64);
+                    IntPtr ip = Marshal.AllocHGlobal(DataPacket.Size);
                     try
                     {
-                        byte[] data = new byte[64];
-                        data[0] = 0xAA;
+                        byte[] data = new byte[DataPacket.Size];
+                        data[0] = DataPacket.ReportId;
                         Marshal.Copy(data, 0, ip, 1);
 
-                        if (HidD.HidD_GetFeature(handle, ip, 64))
+                        if (HidD.HidD_GetFeature(handle, ip, DataPacket.Size))
                         {
-                            Marshal.Copy(ip, data, 0, 64);
+                            Marshal.Copy(ip, data, 0, DataPacket.Size);
                             DataPacket res = DataPacket.FromByteArray(data);
                             if (res.CommandId == dp.CommandId && res.Data[0] == dp.Data[0])
                             {
