@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using BelraRio.Devices;
 
 namespace BelraRio.Devices
 {
@@ -85,7 +84,7 @@ namespace BelraRio.Devices
                     deviceMonitors.Remove(path);
                 }
 
-                d.Changed += new EventHandler<PencaseEventArgs>(Device_Changed);
+                d.Changed += Device_Changed;
                 deviceMonitors.Add(path, d);
             }
         }
@@ -167,7 +166,7 @@ namespace BelraRio.Devices
                         }
                     }
 
-                    // deivce ready
+                    // device ready
                     if (l.Count == SupportDeviceIds.Length)
                     {
                         foreach (IDevice device in l)
@@ -208,7 +207,7 @@ namespace BelraRio.Devices
             {
                 d.Close();
             }
-            d.Changed -= new EventHandler<PencaseEventArgs>(Device_Changed);
+            d.Changed -= Device_Changed;
             d.Dispose();
         }
 
@@ -223,15 +222,15 @@ namespace BelraRio.Devices
 
         private string GetDeviceId(string path)
         {
-            string[] arrStr0 = path.Split(new char[] { '#' });
-            if (arrStr0.Length == 4)
+            string[] pathParts = path.Split(new char[] { '#' });
+            if (pathParts.Length == 4)
             {
-                string[] arrStr1 = arrStr0[2].Split(new char[] { '&' });
-                for (int i = 0; i < arrStr1.Length; i++)
+                string[] instanceIdParts = pathParts[2].Split(new char[] { '&' });
+                for (int i = 0; i < instanceIdParts.Length; i++)
                 {
-                    if (arrStr1.Length == 4)
+                    if (instanceIdParts.Length == 4)
                     {
-                        return arrStr1[1];
+                        return instanceIdParts[1];
                     }
                 }
             }
