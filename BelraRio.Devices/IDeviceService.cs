@@ -34,9 +34,10 @@ namespace BelraRio.Devices
         #endregion
 
         /// <summary>
-        /// Builds a device for the given path, presumably through an IDeviceCreator whose IsSupport
-        /// accepts it; whether it returns null or throws when none does is not fixed here.
+        /// Creates the device of the given path through an IDeviceCreator whose IsSupport accepts it.
         /// </summary>
+        /// <param name="path">The device's path.</param>
+        /// <returns>The device, or null when no creator supports the path.</returns>
         IDevice CreateDevice(string path);
     }
 }
